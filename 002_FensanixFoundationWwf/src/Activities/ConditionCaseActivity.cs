@@ -3,7 +3,6 @@ using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Design;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
-using System.Workflow.Activities.Rules;
 using System.Windows.Forms;
 
 using Fensanix.Foundation.Diagnostics;

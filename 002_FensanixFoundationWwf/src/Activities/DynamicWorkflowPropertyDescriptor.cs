@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Design;
 using System.Globalization;

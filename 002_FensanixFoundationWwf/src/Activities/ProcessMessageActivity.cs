@@ -11,7 +11,6 @@ using System.Workflow.ComponentModel.Design;
 using Fensanix.Foundation;
 using Fensanix.Foundation.Diagnostics;
 using Fensanix.Foundation.Messages;
-using Fensanix.Foundation.Messages.Formatters;
 
 namespace Fensanix.Foundation.Wwf.Activities
 {
@@ -66,8 +65,13 @@ namespace Fensanix.Foundation.Wwf.Activities
             {
                 String parameterName = enumerator.Key as String;
                 Validate.IsNotNullOrEmpty(parameterName, "parameterName");
-                s_log.DebugFormat("InitializeProperties -- Adding WorkflowParameterBinding '{0}'", parameterName);
-                ParameterBindings.Add(new WorkflowParameterBinding(parameterName));
+                // A binding the workflow already declares (e.g. bound to one of its properties) is
+                // kept; adding a second one of the same name would throw.
+                if (!ParameterBindings.Contains(parameterName))
+                {
+                    s_log.DebugFormat("InitializeProperties -- Adding WorkflowParameterBinding '{0}'", parameterName);
+                    ParameterBindings.Add(new WorkflowParameterBinding(parameterName));
+                }
             }
             base.InitializeProperties();
             // This log line reads "Start" even though it runs at the end of the method.

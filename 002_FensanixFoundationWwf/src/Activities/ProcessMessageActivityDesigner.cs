@@ -6,7 +6,6 @@ namespace Fensanix.Foundation.Wwf.Activities
     using System.Collections;
     using System.Drawing;
     using Fensanix.Foundation.Diagnostics;
-    using Fensanix.Foundation.Model;
 
     /// <summary>
     /// ProcessMessageActivity designer.

@@ -1,9 +1,7 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using System.Workflow.Activities.Rules;
 using System.Workflow.ComponentModel.Design;
-using System.Workflow.ComponentModel.Serialization;
 
 using Fensanix.Foundation.Drawing;
 

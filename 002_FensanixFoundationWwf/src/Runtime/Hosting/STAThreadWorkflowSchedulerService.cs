@@ -10,7 +10,6 @@ namespace Fensanix.Foundation.Wwf.Runtime.Hosting
     using System.Workflow.Runtime.Hosting;
 
     using Fensanix.Foundation.Diagnostics;
-    using Fensanix.Foundation.Model;
     using Fensanix.Foundation.Threading;
 
     /// <summary>
