@@ -57,7 +57,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.PalletRobot
                             | NotifyFilters.FileName | NotifyFilters.DirectoryName;
                     // Only files created with this name pattern trigger an import; other files in
                     // the folder are ignored.
-                    watcher.Filter = "OF_IN*.sem";
+                    watcher.Filter = "OF_IN*.SEM";
                     watcher.Created += new FileSystemEventHandler(OnFileCreatedChanged);
                     watcher.EnableRaisingEvents = true;
                 }

@@ -139,3 +139,83 @@ CREATE TABLE IGN1 (
     BatchNumber VARCHAR(36),
     PRIMARY KEY (DocEntry, LineNum)
 );
+
+-- Warehouse add-on (PriteDor issue interface and route release): lost-and-found locations, the
+-- interface monitor, routes, pick list proposals, pick lists and their lines; SAP Business One
+-- deliveries (ODLN/DLN1).
+ALTER TABLE TORDENIA_OSLO ADD LostAndFound CHAR(1) NOT NULL DEFAULT 'N';
+
+CREATE TABLE TORDENIA_IMON (
+    DocEntry INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    FileName VARCHAR(254),
+    ProcessType VARCHAR(20),
+    Message VARCHAR(2000),
+    ResultDocEntry INT,
+    StartTime DATETIME,
+    EndTime DATETIME
+);
+
+CREATE TABLE TORDENIA_RTHE (
+    DocEntry INT NOT NULL PRIMARY KEY,
+    RouteDate DATETIME NOT NULL,
+    TemplateCode VARCHAR(20),
+    Description VARCHAR(100),
+    Canceled CHAR(1) NOT NULL DEFAULT 'N',
+    DocStatus CHAR(1) NOT NULL DEFAULT 'O'
+);
+
+CREATE TABLE TORDENIA_PLPH (
+    DocEntry INT NOT NULL PRIMARY KEY,
+    RouteLineDocEntry INT,
+    ShippingID INT NOT NULL,
+    DocStatus CHAR(1) NOT NULL DEFAULT 'O'
+);
+
+CREATE TABLE TORDENIA_PLHE (
+    DocEntry INT NOT NULL PRIMARY KEY,
+    CardCode VARCHAR(15) NOT NULL,
+    RouteKey INT,
+    PickListProposalEntry INT,
+    PickListStatus CHAR(1) NOT NULL,
+    DocStatus CHAR(1) NOT NULL DEFAULT 'O'
+);
+
+CREATE TABLE TORDENIA_PLLI (
+    DocEntry INT NOT NULL,
+    LineNum INT NOT NULL,
+    ItemCode VARCHAR(50) NOT NULL,
+    Quantity DECIMAL(19,6) NOT NULL,
+    StorageLocation VARCHAR(20),
+    LogUnitIdentKey INT,
+    BatchNumber VARCHAR(36),
+    LineStatus CHAR(1) NOT NULL DEFAULT 'O',
+    PRIMARY KEY (DocEntry, LineNum)
+);
+
+CREATE TABLE ODLN (
+    DocEntry INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    CardCode VARCHAR(15) NOT NULL,
+    DocDate DATETIME NOT NULL
+);
+
+CREATE TABLE DLN1 (
+    DocEntry INT NOT NULL,
+    LineNum INT NOT NULL,
+    BaseEntry INT NOT NULL,
+    BaseLine INT NOT NULL,
+    ItemCode VARCHAR(50) NOT NULL,
+    Quantity DECIMAL(19,6) NOT NULL,
+    StorageLocation VARCHAR(20),
+    LogUnitIdentKey INT,
+    BatchNumber VARCHAR(36),
+    PRIMARY KEY (DocEntry, LineNum)
+);
+
+-- Warehouse add-on: the reports printed on an event (its print report setup); no line is every line.
+CREATE TABLE TORDENIA_PREP (
+    Code VARCHAR(20) NOT NULL PRIMARY KEY,
+    EventType VARCHAR(20) NOT NULL,
+    ProductionLineCode VARCHAR(20),
+    ReportCode VARCHAR(50) NOT NULL,
+    PrinterName VARCHAR(100)
+);

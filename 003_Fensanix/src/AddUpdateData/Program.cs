@@ -13,7 +13,7 @@ namespace AddUpdateData
     class Program
     {
         public static string CONNECTION_STRING = "Server=localhost;CompanyDB=SBODemo_US_319;ExtraDb=TORDENIA_SBODemo_US_319;UseTrusted=False;DbUserName=sa;DbPassword=<db-password>;UserName=manager;Password=<password>;Pooling=True;MinPoolSize=2;MaxPoolSize=10;ServerType=MSSQL2008;DBCultureInfo=en-US;LicenseServer=localhost:30000";
-        private static string SCRIPT_ROOT = @"..\WorkflowScripts";
+        private static string SCRIPT_ROOT = @"../WorkflowScripts";
 
         static void Main(string[] args)
         {
@@ -58,7 +58,7 @@ namespace AddUpdateData
                     // working directory, so the program must be started from the expected folder.
                     AddUpdateWorkflowScript("HOOK_FLOW",//Execution mode
                         @"ProductionReceiptPriteDorScript", //Name 
-                        SCRIPT_ROOT + @"\WorkflowScript_ProductionReceiptScript\WorkflowScript_ProductionReceiptPriteDorScript.cs" //Source script fiile path     
+                        SCRIPT_ROOT + @"/WorkflowScript_ProductionReceiptScript/WorkflowScript_ProductionReceiptPriteDorScript.cs" //Source script fiile path     
                         , sqlConn);
                 }
 

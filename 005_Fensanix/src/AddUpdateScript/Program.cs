@@ -4,7 +4,6 @@ using Fensanix.Sbo.Garratec.Data.Providers;
 using Fensanix.Foundation.Data.Sbo.Providers;
 using Fensanix.Foundation.Data.Sbo.BusinessObjects;
 using Fensanix.Sbo.Garratec.Data.BusinessObjects;
-using Fensanix.Foundation.SlimScreen.Interfaces.BusinessObjects;
 using Fensanix.Foundation.Reflection;
 using System.Transactions;
 

@@ -1,6 +1,7 @@
 // Stand-in for the warehouse add-on: reads configuration values (TORDENIA_CONF).
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Utilities;
+using Fensanix.Foundation.Data.Sbo.Providers;
 using Fensanix.Foundation.Diagnostics;
 using Fensanix.Sbo.Garratec.Data.BusinessObjects;
 

@@ -2,6 +2,7 @@
 using System;
 using Fensanix.Foundation;
 using Fensanix.Foundation.Data.Sbo;
+using Fensanix.Foundation.Data.Sbo.Providers;
 
 namespace Fensanix.Sbo.Garratec.Data.Providers
 {

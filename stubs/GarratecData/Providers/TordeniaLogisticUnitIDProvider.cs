@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using Fensanix.Foundation.Data.Sbo;
+using Fensanix.Foundation.Data.Sbo.Providers;
 
 namespace Fensanix.Sbo.Garratec.Data.Providers
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Fensanix.Foundation;
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Utilities;
+using Fensanix.Foundation.Data.Sbo.Providers;
 using Fensanix.Foundation.Diagnostics;
 using Fensanix.Sbo.Garratec.Data.BusinessObjects;
 using Fensanix.Sbo.Garratec.Data.DataObjects;

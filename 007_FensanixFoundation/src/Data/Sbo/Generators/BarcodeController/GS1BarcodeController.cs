@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using Fensanix.Foundation.Barcode;
 using Fensanix.Foundation.GS1;
+using Fensanix.Foundation.Data.Sbo.Providers;
 
 namespace Fensanix.Foundation.Data.Sbo.Generators.BarcodeController
 {

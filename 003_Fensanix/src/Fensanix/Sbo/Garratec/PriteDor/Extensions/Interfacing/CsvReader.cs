@@ -197,6 +197,11 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing {
 							} else if (tmpChar == this.m_settings.FieldEncloser) {
 								fieldSb.Length = 0;
 								readStatus = ReadState.ReadingEnclosedField;
+							} else if ((tmpChar == '\r' || tmpChar == '\n') && fieldList.Count > 0) {
+								// A line that ends right after a separator ends with an empty field.
+								fieldList.Add(fieldSb.ToString());
+								fieldSb.Length = 0;
+								readStatus = tmpChar == '\r' ? ReadState.LineTerminator1 : ReadState.LineTerminator2;
 							} else if (!Char.IsWhiteSpace(tmpChar)) {
 								readStatus = ReadState.ReadingField;
 								fieldSb.Append(tmpChar);
@@ -245,6 +250,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing {
 							// encloser, e.g. "a""b" gives a"b.
 							if (tmpChar == this.m_settings.FieldEncloser) {
 								fieldSb.Append(tmpChar);
+								readStatus = ReadState.ReadingEnclosedField;
 							} else {
 								fieldList.Add(fieldSb.ToString());
 								fieldSb.Length = 0;

@@ -1,6 +1,5 @@
 using Fensanix.Foundation;
 using Fensanix.Foundation.Data.Sbo;
-using Fensanix.Foundation.Data.Sbo.DataObjects;
 using Fensanix.Foundation.Data.Sbo.Providers;
 using Fensanix.Foundation.Diagnostics;
 using Fensanix.Foundation.Reflection;
@@ -155,9 +154,9 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 									ISOWeekDate weekDate;
 									DateTimeHelper.GetISOWeekDate(DateTime.Now, out weekDate);
 									// Archive folders are named by ISO week of the processing
-									// time, for example "Archive\2024W07"; week numbers are padded
+									// time, for example "Archive/2024W07"; week numbers are padded
 									// to two digits so folders sort in order.
-									string path = Path.Combine(inputPath, "Archive\\" + weekDate.Year.ToString("D4") + "W" + weekDate.WeekNr.ToString("D2"));
+									string path = Path.Combine(inputPath, "Archive/" + weekDate.Year.ToString("D4") + "W" + weekDate.WeekNr.ToString("D2"));
 									Directory.CreateDirectory(path);
 
 									File.Move(Path.Combine(inputPath, Defs.ISSUE_FILE_PREFIX + kvp.Key + "_F.csv"),
@@ -239,8 +238,9 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 			List<IssueDetailData> issueDetailData = new List<IssueDetailData>();
 			int prodOrderDocEntry;
 
-			string fileName = Path.Combine(inputPath, Defs.ISSUE_FILE_PREFIX + prodOrderRef + "_F.CSV");
-			using (IEnumerator<string[]> enumerator = new CsvReader(new StreamReader(fileName), csvParseSettings).GetEnumerator())
+			string fileName = Path.Combine(inputPath, Defs.ISSUE_FILE_PREFIX + prodOrderRef + "_F.csv");
+			using (StreamReader fileReader = new StreamReader(fileName))
+			using (IEnumerator<string[]> enumerator = new CsvReader(fileReader, csvParseSettings).GetEnumerator())
 			{
 				// The header must be the first line; blank lines are tolerated only after it.
 				if (!enumerator.MoveNext() || (enumerator.Current == null) || (enumerator.Current.Length != 9) || (enumerator.Current[0] != "OF"))
@@ -287,8 +287,9 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 			}
 
 			List<IssuedSSCCDetailData> issuedSSCCDetailData = new List<IssuedSSCCDetailData>();
-			fileName = Path.Combine(inputPath, Defs.ISSUED_SSCC_FILE_PREFIX + prodOrderRef + ".CSV");
-			using (IEnumerator<string[]> enumerator = new CsvReader(new StreamReader(fileName), csvParseSettings).GetEnumerator())
+			fileName = Path.Combine(inputPath, Defs.ISSUED_SSCC_FILE_PREFIX + prodOrderRef + ".csv");
+			using (StreamReader fileReader = new StreamReader(fileName))
+			using (IEnumerator<string[]> enumerator = new CsvReader(fileReader, csvParseSettings).GetEnumerator())
 			{
 				if (!enumerator.MoveNext() || (enumerator.Current == null) || (enumerator.Current.Length != 7) || (enumerator.Current[0] != "OF"))
 				{
@@ -327,8 +328,9 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 			}
 
 			List<ReceiptDetailData> receiptDetailData = new List<ReceiptDetailData>();
-			fileName = Path.Combine(inputPath, Defs.RECEIPT_FILE_PREFIX + prodOrderRef + ".CSV");
-			using (IEnumerator<string[]> enumerator = new CsvReader(new StreamReader(fileName), csvParseSettings).GetEnumerator())
+			fileName = Path.Combine(inputPath, Defs.RECEIPT_FILE_PREFIX + prodOrderRef + ".csv");
+			using (StreamReader fileReader = new StreamReader(fileName))
+			using (IEnumerator<string[]> enumerator = new CsvReader(fileReader, csvParseSettings).GetEnumerator())
 			{
 				if (!enumerator.MoveNext() || (enumerator.Current == null) || (enumerator.Current.Length != 8) || (enumerator.Current[0] != "OF"))
 				{

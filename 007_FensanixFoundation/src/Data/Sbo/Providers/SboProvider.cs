@@ -1,4 +1,4 @@
-namespace Fensanix.Foundation.Data.Sbo
+namespace Fensanix.Foundation.Data.Sbo.Providers
 {
     /// <summary>
     /// Base of the classes that work on the company database through a connection.
