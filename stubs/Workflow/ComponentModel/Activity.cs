@@ -153,7 +153,7 @@ namespace System.Workflow.ComponentModel
             {
                 start = start.m_parent;
             }
-            return Find(start, activityQualifiedName);
+            return Find(start, activity => activity.QualifiedName == activityQualifiedName);
         }
 
         protected internal virtual ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
@@ -161,9 +161,12 @@ namespace System.Workflow.ComponentModel
             return ActivityExecutionStatus.Closed;
         }
 
-        private static Activity Find(Activity activity, string qualifiedName)
+        /// <summary>
+        /// The first activity, depth first from this one, that matches; null when there is none.
+        /// </summary>
+        internal static Activity Find(Activity activity, Predicate<Activity> match)
         {
-            if (activity.QualifiedName == qualifiedName)
+            if (match(activity))
             {
                 return activity;
             }
@@ -172,7 +175,7 @@ namespace System.Workflow.ComponentModel
             {
                 foreach (Activity child in composite.Activities)
                 {
-                    Activity found = Find(child, qualifiedName);
+                    Activity found = Find(child, match);
                     if (found != null)
                     {
                         return found;

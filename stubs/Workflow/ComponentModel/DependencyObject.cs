@@ -244,33 +244,12 @@ namespace System.Workflow.ComponentModel
             {
                 root = root.Parent;
             }
-            Activity target = (root.Name == Name) ? root : root.GetActivityByName(Name) ?? Find(root, Name);
+            Activity target = root.GetActivityByName(Name) ?? Activity.Find(root, candidate => candidate.Name == Name);
             if (target == null)
             {
                 throw new InvalidOperationException("The activity '" + Name + "' of binding " + this + " was not found.");
             }
             return target;
-        }
-
-        private static Activity Find(Activity activity, string name)
-        {
-            if (activity.Name == name)
-            {
-                return activity;
-            }
-            CompositeActivity composite = activity as CompositeActivity;
-            if (composite != null)
-            {
-                foreach (Activity child in composite.Activities)
-                {
-                    Activity found = Find(child, name);
-                    if (found != null)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return null;
         }
 
         private static object Member(object target, string name, object value, bool set)
