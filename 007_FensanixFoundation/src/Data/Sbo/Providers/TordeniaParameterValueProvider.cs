@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using Fensanix.Foundation.Data.Sbo.BusinessObjects;
 using Fensanix.Foundation.Data.Sbo.Utilities;
 using Fensanix.Foundation.Diagnostics;
@@ -58,9 +56,7 @@ namespace Fensanix.Foundation.Data.Sbo.Providers
             TordeniaParameterValue parameter;
             if (!parameters.TryGetValue(key, out parameter) || string.IsNullOrEmpty(parameter.Value)) return default(T);
 
-            object value = TordeniaConvertorProvider.Get(parameter.ConvertorCode).ConvertStringToObject(parameter.Value);
-            if (value == null) return default(T);
-            return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), CultureInfo.InvariantCulture);
+            return SboRecordsetHelper.ConvertTo<T>(TordeniaConvertorProvider.Get(parameter.ConvertorCode).ConvertStringToObject(parameter.Value));
         }
     }
 }

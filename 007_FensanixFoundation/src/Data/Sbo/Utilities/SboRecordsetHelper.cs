@@ -43,6 +43,17 @@ namespace Fensanix.Foundation.Data.Sbo.Utilities
             }
         }
 
+        /// <summary>
+        /// The value converted to T (invariant culture); null or NULL gives default(T).
+        /// </summary>
+        internal static T ConvertTo<T>(object value)
+        {
+            if (value == null || value == DBNull.Value) return default(T);
+            if (value is T) return (T)value;
+            Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
         private class Recordset : ISboRecordset
         {
             public readonly Dictionary<string, int> Columns = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
@@ -69,11 +80,7 @@ namespace Fensanix.Foundation.Data.Sbo.Utilities
             /// </summary>
             public T GetTypedValue<T>(string columnName)
             {
-                object value = Rows[m_position][Columns[columnName]];
-                if (value == null || value == DBNull.Value) return default(T);
-                if (value is T) return (T)value;
-                Type type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-                return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+                return ConvertTo<T>(Rows[m_position][Columns[columnName]]);
             }
 
             public void Dispose()
