@@ -32,5 +32,14 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
                 };
             }
         }
+
+        /// <summary>
+        /// True when the setting with the code is Y; a missing setting is off.
+        /// </summary>
+        public bool IsSettingOn(string code)
+        {
+            TordeniaConfig config = GetBO(code);
+            return config != null && config.ConfigValue == "Y";
+        }
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for the warehouse add-on: the free stock (TORDENIA_INVE) with the SSCC of its logistic unit (TORDENIA_LUID).
 using System.Collections.Generic;
 using System.Text;
+using Fensanix.Foundation;
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Utilities;
 using Fensanix.Foundation.Data.Sbo.Providers;
 using Fensanix.Foundation.Diagnostics;
+using Fensanix.Sbo.Garratec.Data.DataObjects;
 using Fensanix.Sbo.Garratec.Data.SearchObjects;
 using Fensanix.Sbo.Garratec.Data.ViewObjects;
 
@@ -17,6 +19,28 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
         public TordeniaInventoryProvider(TordeniaDbConnection conn)
             : base(conn)
         {
+        }
+
+        /// <summary>
+        /// Takes the quantity off one stock row of the item with the same location, logistic unit,
+        /// batch (and quality status when asked); when no row holds enough it throws, naming what
+        /// the stock was for ("issue", "deliver").
+        /// </summary>
+        internal static void TakeStock(TordeniaDbConnection conn, InventoryItemInfo stock, bool matchQualityStatus, string purpose)
+        {
+            int changed = conn.ExecuteNonQuery(
+                "UPDATE [TORDENIA_INVE] SET [Quantity] = [Quantity] - @p0 WHERE [StorageLocation] = @p1 AND [LogUnitIdentKey] <=> @p2 AND [ItemCode] = @p3" +
+                " AND [BatchNumber] <=> @p4 AND (@p6 = 0 OR [QualityStatusCode] = @p5) AND [Quantity] >= @p0 - 0.000001 LIMIT 1",
+                stock.Quantity, stock.LocationCode, stock.LogisticUnitIdentKey, stock.ItemCode, stock.BatchNumber, stock.QualityStatusCode, matchQualityStatus);
+            if (changed == 0) throw new FensanixException(string.Format("There is not {0} of '{1}' on location '{2}' to {3}.", stock.Quantity, stock.ItemCode, stock.LocationCode, purpose));
+        }
+
+        /// <summary>
+        /// Drops the stock rows that were taken down to nothing.
+        /// </summary>
+        internal static void RemoveEmptyStock(TordeniaDbConnection conn)
+        {
+            conn.ExecuteNonQuery("DELETE FROM [TORDENIA_INVE] WHERE [Quantity] <= 0.000001");
         }
 
         /// <summary>

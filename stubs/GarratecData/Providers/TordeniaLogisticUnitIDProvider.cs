@@ -8,6 +8,12 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
 {
     public class TordeniaLogisticUnitIDProvider : SboProvider
     {
+        /// <summary>
+        /// SQL condition on TORDENIA_INVE: the stock is not on a locked logistic unit.
+        /// </summary>
+        internal const string NotOnLockedUnitCondition =
+            "NOT EXISTS (SELECT 1 FROM [TORDENIA_LUID] WHERE [TORDENIA_LUID].[InternalKey] = [TORDENIA_INVE].[LogUnitIdentKey] AND [TORDENIA_LUID].[Locked] = 'Y')";
+
         public TordeniaLogisticUnitIDProvider(TordeniaDbConnection conn)
             : base(conn)
         {

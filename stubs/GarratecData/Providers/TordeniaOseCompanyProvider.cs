@@ -1,7 +1,6 @@
 // Stand-in for the warehouse add-on: company settings of the production lines (TORDENIA_CONF).
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Providers;
-using Fensanix.Sbo.Garratec.Data.BusinessObjects;
 
 namespace Fensanix.Sbo.Garratec.Data.Providers
 {
@@ -25,8 +24,7 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
         public bool AreAllLogisticCarriersStoredOnOneStorageLocation(string productionLineCode, out string storageLocationCode)
         {
             storageLocationCode = new TordeniaOseProductionLineProvider(Connection).GetBO(productionLineCode).ProductionLocationCode;
-            TordeniaConfig config = new TordeniaConfigProvider(Connection).GetBO(CODE_ONE_LOCATION);
-            return config != null && config.ConfigValue == "Y";
+            return new TordeniaConfigProvider(Connection).IsSettingOn(CODE_ONE_LOCATION);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
                 " FROM [WOR1] WHERE [DocEntry] = @p0 AND [ItemCode] = @p1", productionOrderDocEntry, itemCode, line.ProductionLocationCode));
             using (ISboRecordset rs = SboRecordsetHelper.RunQuery(s_log,
                 "SELECT [InternalKey], [StorageLocation], [Quantity] FROM [TORDENIA_INVE] WHERE [ItemCode] = @p0 AND [StorageLocation] NOT IN (@p1, @p2, @p3)" +
-                " AND NOT EXISTS (SELECT 1 FROM [TORDENIA_LUID] WHERE [TORDENIA_LUID].[InternalKey] = [TORDENIA_INVE].[LogUnitIdentKey] AND [TORDENIA_LUID].[Locked] = 'Y')" +
+                " AND " + TordeniaLogisticUnitIDProvider.NotOnLockedUnitCondition +
                 " ORDER BY [BestBeforeDate] IS NULL, [BestBeforeDate], [InternalKey]",
                 Connection, itemCode, line.InputLocationCode, line.ProductionLocationCode, line.OutputLocationCode))
             {

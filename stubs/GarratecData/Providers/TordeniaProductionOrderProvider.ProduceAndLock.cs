@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Fensanix.Foundation;
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Utilities;
-using Fensanix.Sbo.Garratec.Data.BusinessObjects;
 using Fensanix.Sbo.Garratec.Data.DataObjects;
 
 namespace Fensanix.Sbo.Garratec.Data.Providers
@@ -26,19 +25,19 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
         /// Unlocked stock of an item (@p0) on a location (@p1; null is every location).
         /// </summary>
         private const string FreeStockCondition = "[TORDENIA_INVE].[ItemCode] = @p0 AND (@p1 IS NULL OR [TORDENIA_INVE].[StorageLocation] = @p1)" +
-            " AND NOT EXISTS (SELECT 1 FROM [TORDENIA_LUID] WHERE [TORDENIA_LUID].[InternalKey] = [TORDENIA_INVE].[LogUnitIdentKey] AND [TORDENIA_LUID].[Locked] = 'Y')";
+            " AND " + TordeniaLogisticUnitIDProvider.NotOnLockedUnitCondition;
 
         private const string BomLinesQuery = "SELECT [WOR1].[ItemCode], [WOR1].[BaseQty] FROM [WOR1] INNER JOIN [OITM] ON [OITM].[ItemCode] = [WOR1].[ItemCode]" +
             " WHERE [WOR1].[DocEntry] = @p0 AND [OITM].[InvntItem] = 'Y' AND [WOR1].[BaseQty] > 0 ORDER BY [WOR1].[LineNum]";
 
         public bool AutoMoveAllItemsLinkedToBom()
         {
-            return IsProductionSettingOn(CODE_AUTO_MOVE_BOM_ITEMS);
+            return new TordeniaConfigProvider(Connection).IsSettingOn(CODE_AUTO_MOVE_BOM_ITEMS);
         }
 
         public bool AllowToMoveStockFromRestToProdLineLocation()
         {
-            return IsProductionSettingOn(CODE_MOVE_FROM_REST);
+            return new TordeniaConfigProvider(Connection).IsSettingOn(CODE_MOVE_FROM_REST);
         }
 
         /// <summary>
@@ -141,12 +140,6 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
                 s_log.InfoFormat("Production order {0}: produced {1} of '{2}' on location {3}, logistic unit {4} (SSCC {5}), locked", productionOrderDocEntry, quantity, itemCode, locationCode, unitKey, sscc);
                 return produced;
             });
-        }
-
-        private bool IsProductionSettingOn(string code)
-        {
-            TordeniaConfig config = new TordeniaConfigProvider(Connection).GetBO(code);
-            return config != null && config.ConfigValue == "Y";
         }
     }
 }

@@ -49,17 +49,12 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
             int lineNum = 0;
             foreach (InventoryItemInfo line in stockTaken)
             {
-                int changed = Connection.ExecuteNonQuery(
-                    "UPDATE [TORDENIA_INVE] SET [Quantity] = [Quantity] - @p0 WHERE [StorageLocation] = @p1 AND [LogUnitIdentKey] <=> @p2 AND [ItemCode] = @p3" +
-                    " AND [BatchNumber] <=> @p4 AND [QualityStatusCode] = @p5 AND [Quantity] >= @p0 - 0.000001 LIMIT 1",
-                    line.Quantity, line.LocationCode, line.LogisticUnitIdentKey, line.ItemCode, line.BatchNumber, line.QualityStatusCode);
-                if (changed == 0) throw new FensanixException(string.Format("There is not {0} of '{1}' on location '{2}' to issue.", line.Quantity, line.ItemCode, line.LocationCode));
-
+                TordeniaInventoryProvider.TakeStock(Connection, line, true, "issue");
                 Connection.ExecuteNonQuery("INSERT INTO [IGE1] ([DocEntry], [LineNum], [BaseEntry], [ItemCode], [Quantity], [StorageLocation], [LogUnitIdentKey], [BatchNumber]) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)",
                     docEntry, lineNum++, orderDocEntry, line.ItemCode, line.Quantity, line.LocationCode, line.LogisticUnitIdentKey, line.BatchNumber);
                 Connection.ExecuteNonQuery("UPDATE [WOR1] SET [IssuedQty] = [IssuedQty] + @p2 WHERE [DocEntry] = @p0 AND [ItemCode] = @p1 LIMIT 1", orderDocEntry, line.ItemCode, line.Quantity);
             }
-            Connection.ExecuteNonQuery("DELETE FROM [TORDENIA_INVE] WHERE [Quantity] <= 0.000001");
+            TordeniaInventoryProvider.RemoveEmptyStock(Connection);
             return docEntry;
         }
 

@@ -2,11 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Fensanix.Foundation;
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Utilities;
 using Fensanix.Foundation.Data.Sbo.Providers;
 using Fensanix.Foundation.Diagnostics;
+using Fensanix.Sbo.Garratec.Data.DataObjects;
 
 namespace Fensanix.Sbo.Garratec.Data.Providers
 {
@@ -42,21 +42,25 @@ namespace Fensanix.Sbo.Garratec.Data.Providers
                 {
                     for (; !rs.EoF; rs.MoveNext())
                     {
-                        object[] line = { rs.GetTypedValue<double>("Quantity"), rs.GetTypedValue<string>("StorageLocation"), rs.GetTypedValue<int?>("LogUnitIdentKey"),
-                            rs.GetTypedValue<string>("ItemCode"), rs.GetTypedValue<string>("BatchNumber"), delivery, pickList, rs.GetTypedValue<int>("LineNum") };
-                        int changed = Connection.ExecuteNonQuery(
-                            "UPDATE [TORDENIA_INVE] SET [Quantity] = [Quantity] - @p0 WHERE [StorageLocation] = @p1 AND [LogUnitIdentKey] <=> @p2 AND [ItemCode] = @p3" +
-                            " AND [BatchNumber] <=> @p4 AND [Quantity] >= @p0 - 0.000001 LIMIT 1", line);
-                        if (changed == 0) throw new FensanixException(string.Format("There is not {0} of '{1}' on location '{2}' to deliver.", line[0], line[3], line[1]));
+                        var line = new InventoryItemInfo
+                        {
+                            Quantity = rs.GetTypedValue<double>("Quantity"),
+                            LocationCode = rs.GetTypedValue<string>("StorageLocation"),
+                            LogisticUnitIdentKey = rs.GetTypedValue<int?>("LogUnitIdentKey"),
+                            ItemCode = rs.GetTypedValue<string>("ItemCode"),
+                            BatchNumber = rs.GetTypedValue<string>("BatchNumber")
+                        };
+                        TordeniaInventoryProvider.TakeStock(Connection, line, false, "deliver");
 
                         Connection.ExecuteNonQuery("INSERT INTO [DLN1] ([DocEntry], [LineNum], [BaseEntry], [BaseLine], [ItemCode], [Quantity], [StorageLocation], [LogUnitIdentKey], [BatchNumber])" +
-                            " SELECT @p5, COUNT(*), @p6, @p7, @p3, @p0, @p1, @p2, @p4 FROM [DLN1] WHERE [DocEntry] = @p5", line);
+                            " SELECT @p5, COUNT(*), @p6, @p7, @p3, @p0, @p1, @p2, @p4 FROM [DLN1] WHERE [DocEntry] = @p5",
+                            line.Quantity, line.LocationCode, line.LogisticUnitIdentKey, line.ItemCode, line.BatchNumber, delivery, pickList, rs.GetTypedValue<int>("LineNum"));
                     }
                 }
                 Connection.ExecuteNonQuery("UPDATE [TORDENIA_PLLI] SET [LineStatus] = 'C' WHERE [DocEntry] = @p0", pickList);
                 Connection.ExecuteNonQuery("UPDATE [TORDENIA_PLHE] SET [PickListStatus] = 'S', [DocStatus] = 'C' WHERE [DocEntry] = @p0", pickList);
             }
-            Connection.ExecuteNonQuery("DELETE FROM [TORDENIA_INVE] WHERE [Quantity] <= 0.000001");
+            TordeniaInventoryProvider.RemoveEmptyStock(Connection);
         }
     }
 }
