@@ -113,6 +113,10 @@ namespace Enterprise.Tests.Workflow
                 scheduler.Later(state => fired.Set(), Guid.NewGuid(), when, Guid.NewGuid());
                 scheduler.Later(state => cancelled.Set(), Guid.NewGuid(), when, timerId);
                 scheduler.Drop(timerId);
+                // Further away than one timer can wait: armed all the same.
+                Guid farTimerId = Guid.NewGuid();
+                scheduler.Later(state => cancelled.Set(), Guid.NewGuid(), DateTime.UtcNow.AddDays(60), farTimerId);
+                scheduler.Drop(farTimerId);
 
                 Assert.False(fired.WaitOne(100));
                 Assert.True(fired.WaitOne(5000));

@@ -89,8 +89,8 @@ namespace Fensanix.Foundation.Wwf.Activities
         // ++ IDynamicPropertyTypeProvider
         public AccessTypes GetAccessType(IServiceProvider serviceProvider, string propertyName)
         {
-            // Every dynamic parameter property is reported as read-only access.
-            return AccessTypes.Read;
+            // Prepare writes the message's values into every dynamic parameter property.
+            return AccessTypes.Write;
         }
 
         public Type GetPropertyType(IServiceProvider serviceProvider, string propertyName)

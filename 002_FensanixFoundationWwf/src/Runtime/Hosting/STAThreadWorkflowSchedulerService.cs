@@ -59,6 +59,11 @@ namespace Fensanix.Foundation.Wwf.Runtime.Hosting
         /// </summary>
         private Dictionary<Guid, Timer> m_timers;
 
+        /// <summary>
+        /// The longest time a Timer waits (about 49.7 days); a later time is reached in steps.
+        /// </summary>
+        private static readonly TimeSpan s_maxTimerInterval = TimeSpan.FromMilliseconds(uint.MaxValue - 1);
+
         #endregion
 
         /// <summary>
@@ -144,9 +149,10 @@ namespace Fensanix.Foundation.Wwf.Runtime.Hosting
                 // create + add the new timer, which will fire at the right moment.
                 lock (m_timers)
                 {
-                    // A period of -1 ms makes the timer fire once only. Dictionary.Add throws if
+                    // A period of -1 ms makes the timer fire once only; beyond the longest wait it
+                    // fires early and OnTimerCallback arms it again. Dictionary.Add throws if
                     // the same timerId is scheduled twice while the first is pending.
-                    Timer t = new Timer(tc, timerInformation, interval, new TimeSpan(0, 0, 0, 0, -1));
+                    Timer t = new Timer(tc, timerInformation, interval < s_maxTimerInterval ? interval : s_maxTimerInterval, new TimeSpan(0, 0, 0, 0, -1));
                     m_timers.Add(timerId, t);
                 }
             }
@@ -214,6 +220,18 @@ namespace Fensanix.Foundation.Wwf.Runtime.Hosting
                     s_log.DebugFormat("Received timer callback to execute the callback for workflow '{0}' and timerId '{1}' on '{2}'", ti.WorkflowInstanceId, ti.TimerId, ti.WhenUtc);
                 }
 
+                // A timer that waited its longest is armed again for the rest of the time, unless
+                // it was cancelled.
+                TimeSpan rest = ti.WhenUtc.Subtract(DateTime.UtcNow);
+                lock (m_timers)
+                {
+                    Timer t;
+                    if (rest.Ticks > 0 && m_timers.TryGetValue(ti.TimerId, out t))
+                    {
+                        t.Change(rest < s_maxTimerInterval ? rest : s_maxTimerInterval, new TimeSpan(0, 0, 0, 0, -1));
+                        return;
+                    }
+                }
 
                 // The callback is posted before the timer entry is removed, so a concurrent Cancel
                 // at this point only disposes the already fired timer.
