@@ -28,9 +28,9 @@ namespace Enterprise.Tests.PriteDor
         private const string IssueHeader = "OF;4001;PD-SAUCE;PD4001;PD-L1;100;98;2024-01-05;1\r\n";
 
         /// <summary>
-        /// No '_' or '.' in the folders: the receipt interface takes the date-time from the path's fourth part.
+        /// An '_' in the folders, as ordinary folder names have: the file names alone carry the parts.
         /// </summary>
-        private readonly string m_folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pritedor" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly string m_folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pritedor_" + Guid.NewGuid().ToString("N"))).FullName;
 
         public void Dispose()
         {
@@ -202,6 +202,8 @@ namespace Enterprise.Tests.PriteDor
         [InlineData("a;\"b;c\";d\r\ne;f", "a|b;c|d/e|f")]
         [InlineData("\"x\"\"y\";\"l1\r\nl2\"\r\nz\r\n", "x\"y|l1\r\nl2/z")]
         [InlineData("OF;1;\r\nMP;2;\r\n", "OF|1|/MP|2|")]
+        [InlineData("a;b\r\n\r\nc;d\r\n", "a|b/c|d")]
+        [InlineData("OF;1;", "OF|1|")]
         public void CsvReaderReadsQuotedFieldsAndCrLfLines(string text, string expected)
         {
             var reader = new CsvReader(new StringReader(text), new CsvReader.Settings { FieldSeparator = ';' });

@@ -202,6 +202,9 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing {
 								fieldList.Add(fieldSb.ToString());
 								fieldSb.Length = 0;
 								readStatus = tmpChar == '\r' ? ReadState.LineTerminator1 : ReadState.LineTerminator2;
+							} else if (tmpChar == '\r' || tmpChar == '\n') {
+								// A blank line holds no record and is skipped.
+								fieldSb.Length = 0;
 							} else if (!Char.IsWhiteSpace(tmpChar)) {
 								readStatus = ReadState.ReadingField;
 								fieldSb.Append(tmpChar);
@@ -277,9 +280,9 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing {
 				}
 			}
 
-			// Only a field still open at end of input is added here; an enclosed field without a
-			// closing encloser is dropped.
-			if (readStatus == ReadState.ReadingField || readStatus == ReadState.ReadingEnclosedFieldEncloser) {
+			// A field still open at end of input is added here, and so is the empty field after a
+			// final separator; an enclosed field without a closing encloser is dropped.
+			if (readStatus == ReadState.ReadingField || readStatus == ReadState.ReadingEnclosedFieldEncloser || (readStatus == ReadState.BeginField && fieldList.Count > 0)) {
 				fieldList.Add(fieldSb.ToString());
 			}
 

@@ -140,10 +140,9 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
             try
             {
                 TordeniaConfigProvider configProv = new TordeniaConfigProvider(conn);
-                // The date-time part is the fourth token after splitting the signal-file path on
-                // underscores and dots, e.g. "OF_IN_5_20240101.SEM" gives "20240101"; an
-                // underscore or dot in the folder path shifts that index.
-                string inputFileDateTime = inputFileName.Split(Defs.Underscore, '.')[3];
+                // The date-time part is the fourth token after splitting the signal-file name on
+                // underscores and dots, e.g. "OF_IN_5_20240101.SEM" gives "20240101".
+                string inputFileDateTime = Path.GetFileName(inputFileName).Split(Defs.Underscore, '.')[3];
 
                 TordeniaConfig outputIntConfigValue = configProv.GetBO("IM_O_PTH");
                 // get convertor
