@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.ServiceProcess;
+using System.Threading;
 using Fensanix.Sbo.Garratec.Data.Providers;
 using Fensanix.Foundation.Data.Sbo;
 using Fensanix.Foundation.Data.Sbo.Providers;
@@ -17,13 +18,14 @@ namespace Fensanix.Sbo.Garratec.PriteDor.PalletRobot
         }
 
         /// <summary>
-        /// Returns once the first import finishes and the watcher is set up; later imports run on
-        /// file events.
+        /// Returns at once, so a long first import or a slow database does not hold up the service
+        /// manager: the first import and the watcher set-up run on a pool thread; later imports
+        /// run on file events.
         /// </summary>
         protected override void OnStart(string[] args)
         {
             PerformPalletRobotTasks performImportTasks = new PerformPalletRobotTasks();
-            performImportTasks.StartActions();
+            ThreadPool.QueueUserWorkItem(delegate { performImportTasks.StartActions(); });
         }
 
         /// <summary>

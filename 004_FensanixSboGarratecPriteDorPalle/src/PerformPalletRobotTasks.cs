@@ -23,6 +23,11 @@ namespace Fensanix.Sbo.Garratec.PriteDor.PalletRobot
         private static bool m_isLocked = false;
         private static object m_useForLocking = new object();
 
+        /// <summary>
+        /// The folder watcher, kept for as long as the process runs.
+        /// </summary>
+        private static FileSystemWatcher m_watcher;
+
         public PerformPalletRobotTasks()
         {
 
@@ -50,7 +55,6 @@ namespace Fensanix.Sbo.Garratec.PriteDor.PalletRobot
                     // convertor before use.
                     string pathName = Convert.ToString(convertor.ConvertStringToObject(path.ConfigValue));
 
-                    // The watcher is not kept in a field once this method returns.
                     FileSystemWatcher watcher = new FileSystemWatcher();
                     watcher.Path = pathName;
                     watcher.NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite
@@ -60,6 +64,8 @@ namespace Fensanix.Sbo.Garratec.PriteDor.PalletRobot
                     watcher.Filter = "OF_IN*.SEM";
                     watcher.Created += new FileSystemEventHandler(OnFileCreatedChanged);
                     watcher.EnableRaisingEvents = true;
+                    // Kept in a field, so the watcher is not collected once this method returns.
+                    m_watcher = watcher;
                 }
             }
             catch (Exception ex)

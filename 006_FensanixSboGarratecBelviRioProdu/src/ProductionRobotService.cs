@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.ServiceProcess;
+using System.Threading;
 
 namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
 {
@@ -13,13 +14,14 @@ namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
         }
 
         /// <summary>
-        /// Returns once the first import finishes and the watcher is set up; later imports run on
-        /// file events.
+        /// Returns at once, so a long first import or a slow database does not hold up the service
+        /// manager: the first import and the watcher set-up run on a pool thread; later imports
+        /// run on file events.
         /// </summary>
         protected override void OnStart(string[] args)
         {
             PerformProductionRobotTasks performProductionRobotTasks = new PerformProductionRobotTasks();
-            performProductionRobotTasks.StartActions();
+            ThreadPool.QueueUserWorkItem(delegate { performProductionRobotTasks.StartActions(); });
         }
 
         /// <summary>

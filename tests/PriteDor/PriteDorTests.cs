@@ -89,6 +89,37 @@ namespace Enterprise.Tests.PriteDor
         }
 
         [Fact]
+        public void PalletRobotServiceStartReturnsWhileTheFirstImportWaitsForTheDatabase()
+        {
+            using (var db = new TestDatabase(true))
+            using (var conn = db.Open())
+            using (var other = db.Open())
+            {
+                RunAddUpdateData(db);
+                string input = Directory.CreateDirectory(Path.Combine(m_folder, "in")).FullName;
+                string output = Directory.CreateDirectory(Path.Combine(m_folder, "out")).FullName;
+                conn.ExecuteNonQuery("UPDATE [TORDENIA_CONF] SET [ConfigValue] = CASE [Code] WHEN 'IM_I_PTH' THEN @p0 ELSE @p1 END WHERE [Code] IN ('IM_I_PTH', 'IM_O_PTH')", input, output);
+                Write(input, "OF_IN_4001_20240105083000", ".SEM", "4001");
+                TordeniaDbConnectionMgr.GI.SetConnectionSource(db.ConnectionString);
+
+                // Another session holds the config table: the first import waits for it.
+                other.ExecuteNonQuery("LOCK TABLES [TORDENIA_CONF] WRITE");
+                try
+                {
+                    MethodInfo onStart = typeof(PalletRobotService).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance);
+                    Assert.True(System.Threading.Tasks.Task.Run(() => onStart.Invoke(new PalletRobotService(), new object[] { new string[0] })).Wait(5000));
+                    Assert.False(File.Exists(Path.Combine(output, "OF_OUT_4001_20240105083000.SEM")));
+                }
+                finally
+                {
+                    other.ExecuteNonQuery("UNLOCK TABLES");
+                }
+                for (int i = 0; i < 100 && !File.Exists(Path.Combine(output, "OF_OUT_4001_20240105083000.SEM")); i++) Thread.Sleep(100);
+                AssertExported(output, "20240105083000");
+            }
+        }
+
+        [Fact]
         public void IssueGroupConsumesListedPalletsAndTankReceivesOutputAndArchives()
         {
             using (var db = new TestDatabase(true))
