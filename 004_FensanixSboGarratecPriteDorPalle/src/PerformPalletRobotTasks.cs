@@ -70,9 +70,10 @@ namespace Fensanix.Sbo.Garratec.PriteDor.PalletRobot
             }
             catch (Exception ex)
             {
-                // Errors here, including an invalid folder path, are logged and not rethrown, so
-                // the service still starts.
+                // Errors here, including an invalid folder path, are logged and passed on, so a
+                // robot that cannot watch its folder does not run on as if it did.
                 s_log.Error("Error importing production issue", ex);
+                throw;
             }
         }
 

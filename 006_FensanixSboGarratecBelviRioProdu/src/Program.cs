@@ -65,9 +65,8 @@ namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
 
                     Program p = new Program();
                     p.m_performProductionRobotTasks = new PerformProductionRobotTasks();
-                    // StartActions catches and logs its own errors, so a failed import or watcher
-                    // setup in it still reaches the Enter prompt rather than the failure message
-                    // below.
+                    // StartActions logs its errors and passes them on, so a failed import or
+                    // watcher setup in it shows the failure message below.
                     p.m_performProductionRobotTasks.StartActions();
 
                     Console.WriteLine("Press <Enter> to close, <Ctrl+C> to abort");
@@ -98,10 +97,15 @@ namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
     {
         private static readonly ILog s_log = LogProvider.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
-        /// Shared across all instances and every watcher event; it is a plain bool, so two events
-        /// arriving at once can both see it unset.
+        /// Shared across all instances and every watcher event; it is tested and set in one atomic
+        /// step, so of two events arriving at once only one imports.
         /// </summary>
-        static bool m_isLocked = false;
+        static int m_isLocked = 0;
+
+        /// <summary>
+        /// The folder watcher, kept for as long as the process runs.
+        /// </summary>
+        private static FileSystemWatcher m_watcher;
         public PerformProductionRobotTasks()
         {
         }
@@ -138,11 +142,14 @@ namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
                     watcher.Filter = "PRD_*.xml";
                     watcher.Created += new FileSystemEventHandler(OnFileCreatedChanged);
                     watcher.EnableRaisingEvents = true;             
+                    // Kept in a field, so the watcher is not collected once this method returns.
+                    m_watcher = watcher;
                 }
             }
             catch(Exception Ex)
             {
                 s_log.Error("Error importing production receipts", Ex);
+                throw;
             }
         }
 
@@ -153,9 +160,8 @@ namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
             {
                 // While an import is running, further events are dropped rather than queued; a
                 // later event or restart imports what was skipped.
-                if (!m_isLocked)
+                if (Interlocked.CompareExchange(ref m_isLocked, 1, 0) == 0)
                 {                   
-                    m_isLocked = true;
                     try
                     {
                         // Waits one second so the new file can finish being written before the
@@ -170,7 +176,7 @@ namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
                     finally
                     {
                         // Cleared in finally so a failed import does not block later events.
-                        m_isLocked = false;
+                        m_isLocked = 0;
                     }          
                 }
             }
