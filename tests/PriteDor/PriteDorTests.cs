@@ -68,15 +68,12 @@ namespace Enterprise.Tests.PriteDor
             using (var db = new TestDatabase(true))
             using (var conn = db.Open())
             {
-                RunAddUpdateData(db);
-                string input = Directory.CreateDirectory(Path.Combine(m_folder, "in")).FullName;
-                string output = Directory.CreateDirectory(Path.Combine(m_folder, "out")).FullName;
-                conn.ExecuteNonQuery("UPDATE [TORDENIA_CONF] SET [ConfigValue] = CASE [Code] WHEN 'IM_I_PTH' THEN @p0 ELSE @p1 END WHERE [Code] IN ('IM_I_PTH', 'IM_O_PTH')", input, output);
+                string output;
+                string input = PrepareRobot(db, conn, out output);
                 Write(input, "OF_IN_4001_20240105083000", ".SEM", "4001");
                 Write(input, "OF_IN_9999_20240105083100", ".SEM", "9999");
                 Write(input, "OF_IN_X_20240105083200", ".SEM", "PO4001");
 
-                TordeniaDbConnectionMgr.GI.SetConnectionSource(db.ConnectionString);
                 new PerformPalletRobotTasks().StartActions();
 
                 AssertExported(output, "20240105083000");
@@ -95,12 +92,9 @@ namespace Enterprise.Tests.PriteDor
             using (var conn = db.Open())
             using (var other = db.Open())
             {
-                RunAddUpdateData(db);
-                string input = Directory.CreateDirectory(Path.Combine(m_folder, "in")).FullName;
-                string output = Directory.CreateDirectory(Path.Combine(m_folder, "out")).FullName;
-                conn.ExecuteNonQuery("UPDATE [TORDENIA_CONF] SET [ConfigValue] = CASE [Code] WHEN 'IM_I_PTH' THEN @p0 ELSE @p1 END WHERE [Code] IN ('IM_I_PTH', 'IM_O_PTH')", input, output);
+                string output;
+                string input = PrepareRobot(db, conn, out output);
                 Write(input, "OF_IN_4001_20240105083000", ".SEM", "4001");
-                TordeniaDbConnectionMgr.GI.SetConnectionSource(db.ConnectionString);
 
                 // Another session holds the config table: the first import waits for it.
                 other.ExecuteNonQuery("LOCK TABLES [TORDENIA_CONF] WRITE");
@@ -255,6 +249,20 @@ namespace Enterprise.Tests.PriteDor
             program.GetField("CONNECTION_STRING").SetValue(null, db.ConnectionString);
             program.GetField("SCRIPT_ROOT", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ScriptRoot);
             program.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new string[0] });
+        }
+
+        /// <summary>
+        /// AddUpdateData run, the robot's input and output folders made and configured, and its
+        /// connection source set; returns the input folder.
+        /// </summary>
+        private string PrepareRobot(TestDatabase db, SboConnection conn, out string output)
+        {
+            RunAddUpdateData(db);
+            string input = Directory.CreateDirectory(Path.Combine(m_folder, "in")).FullName;
+            output = Directory.CreateDirectory(Path.Combine(m_folder, "out")).FullName;
+            conn.ExecuteNonQuery("UPDATE [TORDENIA_CONF] SET [ConfigValue] = CASE [Code] WHEN 'IM_I_PTH' THEN @p0 ELSE @p1 END WHERE [Code] IN ('IM_I_PTH', 'IM_O_PTH')", input, output);
+            TordeniaDbConnectionMgr.GI.SetConnectionSource(db.ConnectionString);
+            return input;
         }
 
         private void PrepareIssues(TestDatabase db, SboConnection conn)
