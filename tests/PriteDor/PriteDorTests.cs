@@ -237,7 +237,7 @@ namespace Enterprise.Tests.PriteDor
 
         private static string ScriptRoot
         {
-            get { return Path.Combine(TestDatabase.Root, "003_Fensanix", "src", "WorkflowScripts"); }
+            get { return Path.Combine(TestDatabase.Root, "Fensanix.Sbo.Garratec.PriteDor", "WorkflowScripts"); }
         }
 
         /// <summary>
