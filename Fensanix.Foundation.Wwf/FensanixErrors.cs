@@ -18,7 +18,7 @@ namespace Fensanix.Foundation.Wwf
         {
             // Each error has a fixed numeric code in the 20000 range so log entries can be matched
             // to their cause; codes must stay unique.
-            return Fensanix.Foundation.FensanixErrors.CreateError(log, 20000, "No start activity was found on the workflow instance");
+            return Fensanix.Foundation.FensanixErrors.CreateError(log, FensanixErrorCodes.NoStartActivity, "No start activity was found on the workflow instance");
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Fensanix.Foundation.Wwf
         /// <returns>Error Object</returns>
         public static FensanixError MultipleStartActivities(ILog log)
         {
-            return Fensanix.Foundation.FensanixErrors.CreateError(log, 20001, "More than 1 start activity was found on the workflow.");
+            return Fensanix.Foundation.FensanixErrors.CreateError(log, FensanixErrorCodes.MultipleStartActivities, "More than 1 start activity was found on the workflow.");
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Fensanix.Foundation.Wwf
         public static FensanixError ExpectedServiceNotAvailable(ILog log, Type expectedService)
         {
             // The service type is formatted into the message through its ToString.
-            return Fensanix.Foundation.FensanixErrors.CreateError(log, 20002, "The workflow communication service could not be found: {0}", expectedService);
+            return Fensanix.Foundation.FensanixErrors.CreateError(log, FensanixErrorCodes.ExpectedServiceNotAvailable, "The workflow communication service could not be found: {0}", expectedService);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Fensanix.Foundation.Wwf
         /// <returns>Error Object</returns>
         public static FensanixError LastActivityNoFinishActivity(ILog log, string activityQualifiedName)
         {
-            return Fensanix.Foundation.FensanixErrors.CreateError(log, 20003, "The activity '{0}' was the last activity in the workflow, but it is no FinishActivity.", activityQualifiedName);
+            return Fensanix.Foundation.FensanixErrors.CreateError(log, FensanixErrorCodes.LastActivityNoFinishActivity, "The activity '{0}' was the last activity in the workflow, but it is no FinishActivity.", activityQualifiedName);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace Fensanix.Foundation.Wwf
         /// <returns>Error Object</returns>
         public static FensanixError FoundNoSuccessorForSwitchActivity(ILog log, string activityQualifiedName)
         {
-            return Fensanix.Foundation.FensanixErrors.CreateError(log, 20004, "The switch activity '{0}' has no matching case activity and no default activity.", activityQualifiedName);
+            return Fensanix.Foundation.FensanixErrors.CreateError(log, FensanixErrorCodes.FoundNoSuccessorForSwitchActivity, "The switch activity '{0}' has no matching case activity and no default activity.", activityQualifiedName);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Fensanix.Foundation.Wwf
         public static FensanixError ExceptionInWorkflow(ILog log, string workflowType, Guid workflowInstanceId, Exception exception)
         {
             // The whole exception object is formatted into the message through its ToString.
-            return Fensanix.Foundation.FensanixErrors.CreateError(log, 20005, "There was an exception when executing the workflow of type '{0}' with ID '{1}'. The exception is: '{2}'", workflowType, workflowInstanceId, exception);
+            return Fensanix.Foundation.FensanixErrors.CreateError(log, FensanixErrorCodes.ExceptionInWorkflow, "There was an exception when executing the workflow of type '{0}' with ID '{1}'. The exception is: '{2}'", workflowType, workflowInstanceId, exception);
         }
     }
 }

@@ -88,7 +88,7 @@ namespace Fensanix.Foundation.Wwf.Activities
 
             // --- Local variables ---
             IDictionary properties;
-            DynamicWorkflowPropertyDescriptor propertyDescription;
+            DynamicWorkflowPropertyDescriptor propertyDescriptor;
             // --- End local variables --- 
 
             properties = new Dictionary<string, object>();
@@ -100,10 +100,10 @@ namespace Fensanix.Foundation.Wwf.Activities
             {
                 // An entry that is not a DynamicWorkflowPropertyDescriptor is treated the same as
                 // an unknown name and yields null.
-                propertyDescription = properties[propertyName] as DynamicWorkflowPropertyDescriptor;
-                if (propertyDescription != null)
+                propertyDescriptor = properties[propertyName] as DynamicWorkflowPropertyDescriptor;
+                if (propertyDescriptor != null)
                 {
-                    return propertyDescription.PropertyType;
+                    return propertyDescriptor.PropertyType;
                 }
             }
 
@@ -125,21 +125,21 @@ namespace Fensanix.Foundation.Wwf.Activities
             // validation below.
             this.GetPropertyDescriptors(workflowProperties);
 
-            IDictionaryEnumerator propertyEnumerator = ((IDictionary)workflowProperties).GetEnumerator();
+            IDictionaryEnumerator propertyEnumerator = workflowProperties.GetEnumerator();
 
             while (propertyEnumerator.MoveNext())
             {
-                string s = propertyEnumerator.Key as string;
+                string parameterName = propertyEnumerator.Key as string;
 
-                Validate.IsNotNullOrEmpty(s, "parameterName");
+                Validate.IsNotNullOrEmpty(parameterName, "parameterName");
 
                 // Existing bindings are kept, so calling this again adds only names that are new;
                 // bindings for removed descriptors stay in the collection.
-                if (!this.ParameterBindings.Contains(s))
+                if (!this.ParameterBindings.Contains(parameterName))
                 {
-                    s_log.DebugFormat("InitializeProperties -- Adding WorkflowParameterBinding '{0}'", s);
+                    s_log.DebugFormat("InitializeProperties -- Adding WorkflowParameterBinding '{0}'", parameterName);
 
-                    this.ParameterBindings.Add(new WorkflowParameterBinding(s));
+                    this.ParameterBindings.Add(new WorkflowParameterBinding(parameterName));
                 }
             }
 

@@ -73,17 +73,17 @@ namespace Fensanix.Foundation.Wwf.Activities
             // Search the start activity (there must be one and only one) ...
             foreach (System.Workflow.ComponentModel.Activity a in this.Activities)
             {
-                StartActivity startActivity_TMP = a as StartActivity;
-                if (startActivity_TMP != null)
+                StartActivity foundStartActivity = a as StartActivity;
+                if (foundStartActivity != null)
                 {
-                    LogDebug("Execute", "Found start activity: {0}", startActivity_TMP.Name);
+                    LogDebug("Execute", "Found start activity: {0}", foundStartActivity.Name);
                     // A second StartActivity is an error rather than being ignored, so the entry
                     // point is never ambiguous.
                     if (startActivity != null)
                     {
                         throw new FensanixException(FensanixErrors.MultipleStartActivities(s_log));
                     }
-                    startActivity = startActivity_TMP;
+                    startActivity = foundStartActivity;
                 }
             } // ... search the start activity (there must be one and only one)...
             // An empty flowchart, or one without a StartActivity, fails here before anything runs.

@@ -312,7 +312,7 @@ namespace Fensanix.Foundation.Wwf.Activities
             s_log.Debug("Execute -- Start");
 
             // Fill any where parameter values that reference a property value
-            FillWhereParamterValues(m_whereParameters);
+            FillWhereParameterValues(m_whereParameters);
 
             // Fetch the data set
             m_dataSet = GetDataSet(
@@ -352,28 +352,28 @@ namespace Fensanix.Foundation.Wwf.Activities
         /// Sets the parameter values for all Where Parameters declared to be the value of the corresponding workflow parameters referenced.
         /// </summary>
         /// <param name="whereParameters"></param>
-        private void FillWhereParamterValues(Collection<WhereParameter> whereParameters)
+        private void FillWhereParameterValues(Collection<WhereParameter> whereParameters)
         {
             // Copies each bound value into its where parameter, recursing into nested
             // combinations.
-            s_log.Debug("FillWhereParamterValues -- Start");
+            s_log.Debug("FillWhereParameterValues -- Start");
 
             // For each runtime parameter need to match it with a stored query parameter to retrieve the correct value
             foreach (var whereParameter in whereParameters)
             {
                 // Need to check if the whereParameter is a sort of collection of whereparameters
-                var whereParameterCombination = (object)whereParameter as WhereParameterCombination;
+                var whereParameterCombination = whereParameter as WhereParameterCombination;
                 // A combination carries no value of its own; only its members are filled.
                 if (whereParameterCombination != null)
                 {
                     // If so, we need to call this function again to update the values of the different elements of the collection.
-                    s_log.Debug("FillWhereParamterValues -- WhereParameter is a collection => about to process collection elements");
+                    s_log.Debug("FillWhereParameterValues -- WhereParameter is a collection => about to process collection elements");
 
                     // The new collection wraps the same parameter objects, so values set during
                     // the recursion land in the combination's own members.
                     Collection<WhereParameter> whereParameterSubCollection = new Collection<WhereParameter>(whereParameterCombination.WhereParameters);
-                    FillWhereParamterValues(whereParameterSubCollection);
-                    s_log.Debug("FillWhereParamterValues -- Collection elements processed");
+                    FillWhereParameterValues(whereParameterSubCollection);
+                    s_log.Debug("FillWhereParameterValues -- Collection elements processed");
                 }
                 else
                 {
@@ -381,7 +381,7 @@ namespace Fensanix.Foundation.Wwf.Activities
                     if (string.IsNullOrEmpty(whereParameter.PropertyName))
                     {
                         // If no reference is specified directly continue
-                        s_log.Debug("FillWhereParamterValues -- PropertyName not set => skipping");
+                        s_log.Debug("FillWhereParameterValues -- PropertyName not set => skipping");
                         continue;
                     }
 
@@ -393,14 +393,14 @@ namespace Fensanix.Foundation.Wwf.Activities
                     {
                         // A missing binding is not an error; the parameter keeps its previous
                         // Value.
-                        s_log.WarnFormat("FillWhereParamterValues -- Could not find referenced property '{0}'",
+                        s_log.WarnFormat("FillWhereParameterValues -- Could not find referenced property '{0}'",
                                          whereParameter.PropertyName);
                         continue;
                     }
 
                     // Retrieve the parameter binding
                     var binding = parameterBindings[whereParameter.PropertyName];
-                    s_log.DebugFormat("FillWhereParamterValues -- About to set parameter value to referenced property value '{0}'",
+                    s_log.DebugFormat("FillWhereParameterValues -- About to set parameter value to referenced property value '{0}'",
                                       whereParameter.PropertyName);
 
                     // Put the referenced value directly in the whereParameter
@@ -408,7 +408,7 @@ namespace Fensanix.Foundation.Wwf.Activities
                 }
             }
 
-            s_log.Debug("FillWhereParamterValues -- Done");
+            s_log.Debug("FillWhereParameterValues -- Done");
         }
 
         #endregion

@@ -36,11 +36,11 @@ namespace Fensanix.Foundation.Wwf.Activities
         {
             base.PreFilterProperties(properties);
 
-            ProcessMessageActivity processTemplatedActivity = this.Activity as ProcessMessageActivity;
+            ProcessMessageActivity processMessageActivity = this.Activity as ProcessMessageActivity;
 
             // Throws a null reference if this designer is attached to an activity that is not a
             // ProcessMessageActivity.
-            processTemplatedActivity.GetPropertyDescriptors(properties);
+            processMessageActivity.GetPropertyDescriptors(properties);
         }
 
         /// <summary>

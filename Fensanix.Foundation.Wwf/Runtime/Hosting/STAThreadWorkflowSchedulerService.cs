@@ -152,7 +152,7 @@ namespace Fensanix.Foundation.Wwf.Runtime.Hosting
                     // A period of -1 ms makes the timer fire once only; beyond the longest wait it
                     // fires early and OnTimerCallback arms it again. Dictionary.Add throws if
                     // the same timerId is scheduled twice while the first is pending.
-                    Timer t = new Timer(tc, timerInformation, interval < s_maxTimerInterval ? interval : s_maxTimerInterval, new TimeSpan(0, 0, 0, 0, -1));
+                    Timer t = new Timer(tc, timerInformation, interval < s_maxTimerInterval ? interval : s_maxTimerInterval, Timeout.InfiniteTimeSpan);
                     m_timers.Add(timerId, t);
                 }
             }
@@ -228,7 +228,7 @@ namespace Fensanix.Foundation.Wwf.Runtime.Hosting
                     Timer t;
                     if (rest.Ticks > 0 && m_timers.TryGetValue(ti.TimerId, out t))
                     {
-                        t.Change(rest < s_maxTimerInterval ? rest : s_maxTimerInterval, new TimeSpan(0, 0, 0, 0, -1));
+                        t.Change(rest < s_maxTimerInterval ? rest : s_maxTimerInterval, Timeout.InfiniteTimeSpan);
                         return;
                     }
                 }
