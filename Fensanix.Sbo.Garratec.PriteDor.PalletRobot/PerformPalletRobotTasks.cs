@@ -48,12 +48,12 @@ namespace Fensanix.Sbo.Garratec.PriteDor.PalletRobot
                     tordeniaProductionReceiptProvider.ImportProductionReceipt();
 
                     var tordeniaConfigProvider = new TordeniaConfigProvider(sboConnection);
-                    TordeniaConfig path = tordeniaConfigProvider.GetBO("IM_I_PTH");
+                    TordeniaConfig inputPathConfig = tordeniaConfigProvider.GetBO("IM_I_PTH");
                     var convertorProvider = new TordeniaConvertorProvider(sboConnection);
-                    IConvertor convertor = convertorProvider.GetConvertor(path.ConvertorCode);
+                    IConvertor convertor = convertorProvider.GetConvertor(inputPathConfig.ConvertorCode);
                     // The folder path is stored as a config value and is read through its
                     // convertor before use.
-                    string pathName = Convert.ToString(convertor.ConvertStringToObject(path.ConfigValue));
+                    string pathName = Convert.ToString(convertor.ConvertStringToObject(inputPathConfig.ConfigValue));
 
                     FileSystemWatcher watcher = new FileSystemWatcher();
                     watcher.Path = pathName;

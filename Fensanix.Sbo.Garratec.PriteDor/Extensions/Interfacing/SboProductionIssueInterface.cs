@@ -355,7 +355,6 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 			}
 
 			// Since we are doing several actions, the operation has to be performed in transaction
-			int prodOrderDocEntryInDelegate = prodOrderDocEntry;
 			// All consumption and receipts run in one transaction, so a shortage or posting error
 			// rolls back everything for this order; retries rerun the whole delegate, which
 			// rebuilds its state from the parsed files.
@@ -371,7 +370,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 				TordeniaProductionOrderProvider.CreatedIssues result;
 				int? issueDocEntry;
 
-				using (po = prodOrderProvider.GetBO(prodOrderDocEntryInDelegate))
+				using (po = prodOrderProvider.GetBO(prodOrderDocEntry))
 				{
 					#region Build the free stock search parameters
 					// Build the search structure with all the useful info
@@ -421,7 +420,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 								// raised here.
 								if (kvp.Value.SSCCs.Count > 0)
 								{
-									List<string> sscCsNotFound = new List<string>();
+									List<string> ssccsNotFound = new List<string>();
 
 									foreach (string sscc in kvp.Value.SSCCs)
 									{
@@ -477,7 +476,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 
 										if (!isFound)
 										{
-											sscCsNotFound.Add(sscc);
+											ssccsNotFound.Add(sscc);
 										}
 									}
 								}
@@ -537,24 +536,24 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 						}
 
 						// Now search for the tank based locations
-						double qtyToDo2 = 0;
+						double tankQtyToDo = 0;
 						foreach (IssueDetailData issueDetail in issueDetailData)
 						{
 							if (
 								((string.Compare(issueDetail.ItemCode, kvp.Value.ItemCode, true) == 0)) &&
 								((string.Compare(issueDetail.TankNr, kvp.Value.TankNr, true) == 0)))
 							{
-								qtyToDo2 += issueDetail.QtyDone;
+								tankQtyToDo += issueDetail.QtyDone;
 							}
 						}
 
 						// Call the version that doesnt require params
 						bool isFullLUDistributed = false;
-						var bos1 = storageLocationsProvider.GetItemsToConsume(kvp.Value.TankNr, null, kvp.Value.ItemCode, null, null, null, null, qtyToDo2, false, out isFullLUDistributed);
+						var tankItemsToConsume = storageLocationsProvider.GetItemsToConsume(kvp.Value.TankNr, null, kvp.Value.ItemCode, null, null, null, null, tankQtyToDo, false, out isFullLUDistributed);
 
-						foreach (InventoryItemInfo oii in bos1)
+						foreach (InventoryItemInfo oii in tankItemsToConsume)
 						{
-							ConsumeItemInfo cii = new ConsumeItemInfo()
+							consumeItemInfos.Add(new ConsumeItemInfo()
 							{
 								BatchNumber1 = oii.BatchNumber,
 								BatchNumber2 = oii.SecondBatchNumber,
@@ -566,8 +565,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 								QualityStatusCode = oii.QualityStatusCode,
 								QuantityUsed = oii.Quantity,
 								SSCC = oii.SSCC
-							};
-							consumeItemInfos.Add(cii);
+							});
 						}
 					}
 					#endregion

@@ -28,8 +28,8 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
             public const string SEMFileNameFormat = "OF_OUT_{0}_{1}.SEM";
             public const int poNrLength = 6;
             public const int IncrementLength = 10;
-            public const char Delimitor = ';';
-            public const char Asterix = '*';
+            public const char Delimiter = ';';
+            public const char Asterisk = '*';
             public const char Underscore = '_';
         }
 
@@ -135,14 +135,14 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
 
         public Encoding Encoding = Encoding.UTF8;
 
-        private bool ExportDataAsCSV(SboProductionReceiptExportData exportData, TordeniaDbConnection conn, string inputFileName)
+        private bool ExportDataAsCSV(SboProductionReceiptExportData exportData, TordeniaDbConnection conn, string inputSemFilePath)
         {
             try
             {
                 TordeniaConfigProvider configProv = new TordeniaConfigProvider(conn);
                 // The date-time part is the fourth token after splitting the signal-file name on
                 // underscores and dots, e.g. "OF_IN_5_20240101.SEM" gives "20240101".
-                string inputFileDateTime = Path.GetFileName(inputFileName).Split(Defs.Underscore, '.')[3];
+                string inputFileDateTime = Path.GetFileName(inputSemFilePath).Split(Defs.Underscore, '.')[3];
 
                 TordeniaConfig outputIntConfigValue = configProv.GetBO("IM_O_PTH");
                 // get convertor
@@ -150,7 +150,6 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
                 var outputConvertor = convProvider.GetConvertor(outputIntConfigValue.ConvertorCode);
                 string outputIntFilePath = Convert.ToString(outputConvertor.ConvertStringToObject(outputIntConfigValue.ConfigValue));
 
-                string fileFormat = string.Format(Defs.CSVFileNameFormat, exportData.DocEntry, Defs.Asterix);
                 // Both outgoing names use the order's DocEntry and the incoming date-time, e.g.
                 // DocEntry 42 with "20240101" gives "OF_OUT_42_20240101.CSV" and a matching
                 // ".SEM".
@@ -160,17 +159,17 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Extensions.Interfacing
                 StringBuilder csvRowData = new StringBuilder();
                 IFormatProvider culture = null;
                 csvRowData.Append(exportData.DocEntry.ToString(culture));
-                csvRowData.Append(Defs.Delimitor);
+                csvRowData.Append(Defs.Delimiter);
                 csvRowData.Append(exportData.ItemCode.ToString(culture));
-                csvRowData.Append(Defs.Delimitor);
+                csvRowData.Append(Defs.Delimiter);
                 csvRowData.Append(exportData.ItemDescription.ToString(culture));
-                csvRowData.Append(Defs.Delimitor);
+                csvRowData.Append(Defs.Delimiter);
                 csvRowData.Append(exportData.SSCC.ToString(culture));
-                csvRowData.Append(Defs.Delimitor);
+                csvRowData.Append(Defs.Delimiter);
                 csvRowData.Append(exportData.BatchNumber.ToString(culture));
                 // The row ends with a trailing delimiter and has no line break; field values are
                 // not quoted, so a semicolon inside the item description adds a column.
-                csvRowData.Append(Defs.Delimitor);
+                csvRowData.Append(Defs.Delimiter);
 
                 // The data file is written before the signal file so a reader watching for the
                 // signal file sees a finished data file.

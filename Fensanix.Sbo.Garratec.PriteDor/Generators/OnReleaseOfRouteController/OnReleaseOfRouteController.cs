@@ -10,7 +10,6 @@ using Fensanix.Foundation.Data.Sbo.Utilities;
 using Fensanix.Foundation.Diagnostics;
 using Fensanix.Sbo.Garratec.Data.Generators.OnReleaseOfRouteController;
 using Fensanix.Sbo.Garratec.Data.Providers;
-using OrderedDictionaryParameterValue = Fensanix.Foundation.Data.Sbo.BusinessObjects.TordeniaParameterValue;
 
 namespace Fensanix.Sbo.Garratec.PriteDor.Generators.OnReleaseOfRouteController {
 	/// <summary>
@@ -29,8 +28,8 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Generators.OnReleaseOfRouteController {
 		public OnReleaseOfRouteController(SboConnection conn) { Connection = conn; }
 		#endregion
 
-		public String PerformActions(Dictionary<String, OrderedDictionaryParameterValue> parameters, Int32 routeDocKey) {
-			String error = "No items where shipped.";
+		public String PerformActions(Dictionary<String, TordeniaParameterValue> parameters, Int32 routeDocKey) {
+			String message = "No items where shipped.";
 			String outError = "";
 			// The strict variant (false) is used, so a route with any pick list or open proposal
 			// still in progress returns no row and nothing is shipped.
@@ -83,7 +82,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Generators.OnReleaseOfRouteController {
 									// Set on any successful group, so the success message is
 									// returned only if no group failed, because any error throws
 									// below.
-									error = "The items are shipped.";
+									message = "The items are shipped.";
 
 									scope.Complete();
 								}
@@ -104,7 +103,7 @@ namespace Fensanix.Sbo.Garratec.PriteDor.Generators.OnReleaseOfRouteController {
 				throw new FensanixException(outError);
 			}
 
-			return error;
+			return message;
 		}
 	}
 }
