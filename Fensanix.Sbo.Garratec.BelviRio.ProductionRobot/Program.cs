@@ -127,14 +127,14 @@ namespace Fensanix.Sbo.Garratec.BelviRio.ProductionRobot
                     TordeniaConfig config = configProvider.GetBO("IM_I_PTH");
 
            
-                    TordeniaConvertorProvider conProv = new TordeniaConvertorProvider(sboComp);
-                    var conv = conProv.GetConvertor(config.ConvertorCode);
+                    TordeniaConvertorProvider convProv = new TordeniaConvertorProvider(sboComp);
+                    var conv = convProv.GetConvertor(config.ConvertorCode);
                     // The watched folder comes from the stored config value, converted by the
                     // convertor named in the same record.
-                    string xmlFilePath = Convert.ToString(conv.ConvertStringToObject(config.ConfigValue));
+                    string inputFolderPath = Convert.ToString(conv.ConvertStringToObject(config.ConfigValue));
 
                     FileSystemWatcher watcher = new FileSystemWatcher();
-                    watcher.Path = xmlFilePath;
+                    watcher.Path = inputFolderPath;
                     watcher.NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite
                             | NotifyFilters.FileName | NotifyFilters.DirectoryName;
                     // Only files matching PRD_*.xml raise events, and only creation is handled, so

@@ -283,10 +283,10 @@ namespace Fensanix.Sbo.Garratec.BelviRio.Extensions.Interfacing
                             {
                                 while (!prodRs.EoF)
                                 {
-                                    string tmp = prodRs.GetTypedValue<string>(Fensanix.Foundation.SlimScreen.Interfaces.Definitions.KnownDataSets.ProductDataSet.Columns.PRODUCT_CODE.Name);
-                                    if (!activeProductsInProdLines.Contains(tmp))
+                                    string productCode = prodRs.GetTypedValue<string>(Fensanix.Foundation.SlimScreen.Interfaces.Definitions.KnownDataSets.ProductDataSet.Columns.PRODUCT_CODE.Name);
+                                    if (!activeProductsInProdLines.Contains(productCode))
                                     {
-                                        activeProductsInProdLines.Add(tmp);
+                                        activeProductsInProdLines.Add(productCode);
                                     }
                                     prodRs.MoveNext();
                                 }
@@ -392,15 +392,15 @@ namespace Fensanix.Sbo.Garratec.BelviRio.Extensions.Interfacing
                     // Creates the output folder if it does not exist yet; it does nothing when the
                     // folder is already there.
                     Directory.CreateDirectory(m_outputPath);
-                    string fullReceiptName = Path.Combine(m_outputPath, confirmationFileName);
+                    string confirmationFilePath = Path.Combine(m_outputPath, confirmationFileName);
                     // An existing file with this name is never overwritten, so this confirmation
                     // is silently dropped.
-                    if (!File.Exists(fullReceiptName))
+                    if (!File.Exists(confirmationFilePath))
                     {
                         // Written under a temporary name first and then renamed, so anything
                         // watching the folder never reads a half-written XML file.
-                        xmlConfirmationDoc.Save(fullReceiptName + ".tmp");
-                        File.Move(fullReceiptName + ".tmp", fullReceiptName);
+                        xmlConfirmationDoc.Save(confirmationFilePath + ".tmp");
+                        File.Move(confirmationFilePath + ".tmp", confirmationFilePath);
                     }
                 }
                 catch (Exception ex)

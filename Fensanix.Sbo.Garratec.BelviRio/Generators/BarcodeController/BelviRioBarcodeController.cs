@@ -96,12 +96,12 @@ namespace Fensanix.Sbo.Garratec.BelviRio.Generators.BarcodeController
             // A null or empty scan leaves the container as it was passed in.
             if (!string.IsNullOrEmpty(scannedValue))
             {
-                string[] tmpArray = scannedValue.Split(Definitions.BARCODE_SPLITTER);
-                if (tmpArray.Length == Definitions.BARCODE_NUMBER_OF_FIELDS)
+                string[] fields = scannedValue.Split(Definitions.BARCODE_SPLITTER);
+                if (fields.Length == Definitions.BARCODE_NUMBER_OF_FIELDS)
                 {
-                    barcodeContainer.GS1DataObject.GTIN = tmpArray[Definitions.BARCODE_GTIN_INDEX];
-                    barcodeContainer.GS1DataObject.LotNumber = tmpArray[Definitions.BARCODE_BATCH_INDEX];
-                    barcodeContainer.SerialNumber = tmpArray[Definitions.BARCODE_SERNUM_INDEX];
+                    barcodeContainer.GS1DataObject.GTIN = fields[Definitions.BARCODE_GTIN_INDEX];
+                    barcodeContainer.GS1DataObject.LotNumber = fields[Definitions.BARCODE_BATCH_INDEX];
+                    barcodeContainer.SerialNumber = fields[Definitions.BARCODE_SERNUM_INDEX];
                 }
                 else
                 {
