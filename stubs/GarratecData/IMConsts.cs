@@ -1,5 +1,4 @@
 // Stand-in for the warehouse add-on: the table, column and configuration codes its interfaces use.
-// In the namespace the BelviRio files import for it (their only use of that `using`).
 namespace Fensanix.Foundation.SlimScreen.Interfaces.Definitions
 {
     public static class IMConsts

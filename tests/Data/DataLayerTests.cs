@@ -87,7 +87,7 @@ namespace Enterprise.Tests.Data
         [Fact]
         public void WorkflowScriptThatDoesNotCompileIsRefused()
         {
-            string source = Path.GetTempFileName();
+            string sourceFilePath = Path.GetTempFileName();
             using (var db = new TestDatabase())
             using (var conn = db.Open())
             {
@@ -96,13 +96,13 @@ namespace Enterprise.Tests.Data
                 script.Name = "Broken";
                 provider.AddBO(script);
                 script.ExecutionType = "HOOK_FLOW";
-                File.WriteAllText(source, "public class Broken { int M() { return \"x\"; } }");
+                File.WriteAllText(sourceFilePath, "public class Broken { int M() { return \"x\"; } }");
 
-                var ex = Assert.Throws<FensanixException>(() => provider.UpdateSourceFromFileAndCompile(script, source, conn));
+                var ex = Assert.Throws<FensanixException>(() => provider.UpdateSourceFromFileAndCompile(script, sourceFilePath, conn));
                 Assert.Contains("CS0029", ex.Message);
                 Assert.Null(provider.GetBO(new TordeniaWorkflowProvider(conn).GetWorkflowByName("Broken").InternalKey).Source);
             }
-            File.Delete(source);
+            File.Delete(sourceFilePath);
         }
 
         [Theory]

@@ -107,14 +107,14 @@ namespace Fensanix.Foundation.Data.Sbo
                         return result;
                     }
                 }
-                catch (Exception ex) when (attempt < MaxTransactionAttempts && IsDeadlock(ex))
+                catch (Exception ex) when (attempt < MaxTransactionAttempts && IsDeadlockOrLockTimeout(ex))
                 {
                     s_log.Warn(string.Format("Transaction attempt {0} ran into a lock and is retried", attempt), ex);
                 }
             }
         }
 
-        private static bool IsDeadlock(Exception exception)
+        private static bool IsDeadlockOrLockTimeout(Exception exception)
         {
             for (Exception ex = exception; ex != null; ex = ex.InnerException)
             {
